@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
+using LitJson;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 namespace Configuration

@@ -6,7 +6,6 @@ using System.IO;
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Purchasing;
 
 namespace MinionsCollection
 {
