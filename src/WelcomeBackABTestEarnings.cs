@@ -29,6 +29,7 @@ public class WelcomeBackABTestEarnings : MonoBehaviour
         {
             return;
         }
+        currentMultiplier = GetCoinsMultiplier();
         // A multiplier of 3 is reported as the X2 event and 4 as the X3 event, so changing either
         // value also changes which analytics events fire.
         if(currentMultiplier == 3)

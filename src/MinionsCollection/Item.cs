@@ -54,11 +54,15 @@ namespace MinionsCollection
             unlocked = true;
             this.Number.text = (number + 1).ToString();
             this.Weapon.sprite = MinionsManager.Instance.Sprites[number];
-            // The base is read before any upgrade on this card, so that later upgrades multiply
-            // from it and not from a value that is already boosted.
-            baseProduction = Engine.GameMath.GetCoinsAmountMinionProduce(number);
+            this.wExpCost = baseWExp;
+            this.rarityLevel = ItemsCollection.Instance.GetRarityLevel(number);
+            // The production list already holds the saved level's boost, so the base is that value
+            // divided by the level's factor; later upgrades multiply from it and do not compound.
+            baseProduction = Engine.GameMath.GetCoinsAmountMinionProduce(number) / ItemsCollection.Instance.GetProduceCoinsFactor(rarityLevel);
             this.CoinsProduce.text = Utilities.NiceCurrencyFormat(Engine.GameMath.GetCoinsAmountMinionProduce(number),2);
             this.index = number;
+            this.UpgradeCostText.text = wExpCost.ToString();
+            UpdateRarityUI();
         }
 
 

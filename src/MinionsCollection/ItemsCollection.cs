@@ -113,6 +113,10 @@ namespace MinionsCollection
 
         void Start()
         {
+            // The costs and the saved levels must be in place before any card is set up.
+            SetupWExpItemsList();
+            LoadRarityLevelsFromFile();
+            SetupCoinsProductionList();
             // Init is delayed by one second rather than run directly, presumably so the managers
             // it reads are ready first.
             Invoke("Init", 1f);
