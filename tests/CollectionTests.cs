@@ -101,11 +101,16 @@ public class CollectionTests : SceneTest
     public void SavedLevel_IsReadBackAfterARestart_AndTheNextUpgradeBuildsOnIt()
     {
         Start("wait 1.02", "ItemsCollection OnClick_CollectionPanel", "Item6 OnClick_Upgrade", "Item6 OnClick_Upgrade");
+        double production = ItemsCollection.Instance.GetItem(6).GetBaseProduction();
+        // A new process would build the production list anew.
+        Engine.GameMath.SetValueIntoMinionsProduceList(6, production);
         Start("wait 1.02", "ItemsCollection OnClick_CollectionPanel");
 
         Assert.Equal("3/7", TextOf("Item6/RarityText"));
         Assert.Equal("1", TextOf("Item6/UpgradeCost"));
+        Assert.Equal(Utilities.NiceCurrencyFormat(production * 1.3f, 2), TextOf("Item6/CoinsProduce"));
         Run("Item6 OnClick_Upgrade");
+        Assert.Equal(production * 1.4f, Engine.GameMath.GetCoinsAmountMinionProduce(6), 6);
         Assert.Contains("[0,0,0,0,0,0,3,0", File.ReadAllText(Path.Combine(this.DataDir, "rarityLevels.dat")));
     }
 
