@@ -453,11 +453,15 @@ namespace UnityEngine
             {
                 if (values == null)
                 {
-                    string file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-                    values = File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file)) : new Dictionary<string, string>();
+                    values = File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
                 }
                 return values;
             }
+        }
+
+        private static string FilePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
         }
 
         internal static void Reload()
@@ -493,7 +497,7 @@ namespace UnityEngine
         private static void Set(string key, string typedValue)
         {
             Values[key] = typedValue;
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Values));
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
     }
 
