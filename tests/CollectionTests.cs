@@ -68,7 +68,7 @@ public class CollectionTests : SceneTest
         Assert.Equal("rarity2", SpriteOf("Item3/RarityHeader"));
         Assert.Contains("\"RarityLevelsArray\":[0,0,0,2,0", File.ReadAllText(Path.Combine(this.DataDir, "rarityLevels.dat")));
         Assert.Equal("8", TextOf("WExpTotal"));
-        Assert.Equal("8", PlayerPrefs.GetString("WExp"));
+        Assert.Equal(8, PlayerPrefs.GetInt("WExp"));
     }
 
     [Fact]
@@ -175,9 +175,10 @@ public class CollectionTests : SceneTest
         Run("wait 0.04");
         Assert.True(Find("Exclamation").activeSelf);
 
-        Run("ItemsCollection OnClick_SelectCategory 2");
+        Run("ItemsCollection OnClick_SelectCategory 4", "ItemsCollection OnClick_SelectCategory 2");
         Assert.True(Find("SilverScrollView").activeSelf);
         Assert.False(Find("NormalScrollView").activeSelf);
+        Assert.False(Find("DiamondScrollView").activeSelf);
         Assert.Equal("silverActive", SpriteOf("SilverButton"));
         Assert.Equal("13/505", TextOf("UnlockedText"));
         Assert.False(Find("Exclamation").activeSelf);

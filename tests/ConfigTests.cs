@@ -28,6 +28,10 @@ public class ConfigTests : SceneTest
         Assert.Contains("x2timeboost_bonus=false", output);
         Assert.Contains(" id no_banner CohortWeight 30", TextOf("DebugText"));
         Assert.Contains("\"interstitials_frequency\": \"240\"", File.ReadAllText(Path.Combine(this.DataDir, "save.txt")));
+
+        ServeConfig(config => config["ABTests"][1]["CohortWeight"] = "12,5");
+        Start("wait 0.1");
+        Assert.Contains(" id no_banner CohortWeight 12.5", TextOf("DebugText"));
     }
 
     [Fact]

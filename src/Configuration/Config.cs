@@ -120,7 +120,7 @@ namespace Configuration
 
 					if(currCohortWeight.Contains(","))
 					{
-						tempTest.CohortWeight = float.Parse(currCohortWeight, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						tempTest.CohortWeight = float.Parse(currCohortWeight.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
 					}
 					else if(currCohortWeight.Contains("."))
 					{

@@ -336,13 +336,12 @@ namespace MinionsCollection
         }
 
         /// <summary>
-        /// Saved as a string here while TrySpawnWExp and Test_Add1000WExp save it with SetInt, so
-        /// the same key is written with two types.
+        /// Saved with SetInt, as TrySpawnWExp and Test_Add1000WExp save it.
         /// </summary>
         public void DecreaseWEpx(int value)
         {
             this.wExpTotal -= value;
-            PlayerPrefs.SetString("WExp", wExpTotal.ToString());
+            PlayerPrefs.SetInt("WExp", wExpTotal);
             this.wExpTotalText.text = Utilities.NiceCurrencyFormat(wExpTotal,2);
 
             // Only the buttons of the tier whose panel is visible are refreshed. Hidden tiers

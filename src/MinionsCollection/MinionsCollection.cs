@@ -170,16 +170,17 @@ namespace MinionsCollection
                 return;
             }
 
-            // The diamond view is not hidden here, so it stays active once it has been opened.
             this.normalScrollView.SetActive(false);
             this.bronzeScrollView.SetActive(false);
             this.silverScrollView.SetActive(false);
             this.goldScrollView.SetActive(false);
+            this.diamondScrollView.SetActive(false);
 
             this.normalBtnImg.sprite = this.normalUnactiveSpr;
             this.bronzeBtnImg.sprite = this.bronzeUnactiveSpr;
             this.silverBtnImg.sprite = this.silverUnactiveSpr;
             this.goldBtnImg.sprite = this.goldUnactiveSpr;
+            this.diamondBtnImg.sprite = this.diamondUnactiveSpr;
 
             if (category == 0)
             {
