@@ -100,7 +100,7 @@ namespace MinionsCollection
         /// </summary>
         public void OnClick_Upgrade()
         {
-            if (ItemsCollection.Instance.GetWEpx() >= wExpCost)
+            if (ItemsCollection.Instance.GetWExp() >= wExpCost)
             {
                 UpgradeRarity();
             }
@@ -126,7 +126,7 @@ namespace MinionsCollection
             return rarityLevel;
         }
 
-        public double GetWEpxCost()
+        public double GetWExpCost()
         {
             return wExpCost;
         }
@@ -150,7 +150,7 @@ namespace MinionsCollection
 
             // Actualizamos la Rareza en el ItemsCollection
             ItemsCollection.Instance.UpdateRarityLevel(index, rarityLevel);
-            ItemsCollection.Instance.DecreaseWEpx(wExpCost);
+            ItemsCollection.Instance.DecreaseWExp(wExpCost);
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace MinionsCollection
         /// </summary>
         public void UpdateButtonColor()
         {
-            UpgradeButton.sprite = wExpCost <= ItemsCollection.Instance.GetWEpx() ? ItemsCollection.Instance.UpgradeItemGreenButton : ItemsCollection.Instance.UpgradeItemGrayButton;
+            UpgradeButton.sprite = wExpCost <= ItemsCollection.Instance.GetWExp() ? ItemsCollection.Instance.UpgradeItemGreenButton : ItemsCollection.Instance.UpgradeItemGrayButton;
         }
 
         public double GetBaseProduction()

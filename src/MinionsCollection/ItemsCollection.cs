@@ -330,7 +330,7 @@ namespace MinionsCollection
             }
         }
 
-        public double GetWEpx()
+        public double GetWExp()
         {
             return wExpTotal;
         }
@@ -338,7 +338,7 @@ namespace MinionsCollection
         /// <summary>
         /// Saved with SetInt, as TrySpawnWExp and Test_Add1000WExp save it.
         /// </summary>
-        public void DecreaseWEpx(int value)
+        public void DecreaseWExp(int value)
         {
             this.wExpTotal -= value;
             PlayerPrefs.SetInt("WExp", wExpTotal);
