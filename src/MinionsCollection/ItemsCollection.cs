@@ -223,7 +223,7 @@ namespace MinionsCollection
 
             else
             {
-                itemsCollectionType = collectionType == 2 ? true : false;
+                itemsCollectionType = collectionType == 2;
             }
 
             if (itemsCollectionType)
@@ -389,10 +389,10 @@ namespace MinionsCollection
                 wExp.transform.localScale = new Vector3(0.75f, 0.75f, 1f);
                 wExp.transform.SetSiblingIndex(7);
 
-                int itemIndex = GetWExpPrefabValue(m.Index);
-                wExp.GetComponentInChildren<Text>().text = itemIndex.ToString();
+                int wExpValue = GetWExpPrefabValue(m.Index);
+                wExp.GetComponentInChildren<Text>().text = wExpValue.ToString();
 
-                this.wExpTotal += itemIndex;
+                this.wExpTotal += wExpValue;
                 PlayerPrefs.SetInt("WExp", wExpTotal);
                 this.wExpTotalText.text = Utilities.NiceCurrencyFormat(wExpTotal, 2);
 
