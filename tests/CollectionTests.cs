@@ -7,7 +7,7 @@ using UnityStandIn;
 using Xunit;
 
 /// <summary>
-/// J8 to J13: the collection screen, rarity upgrades, experience drops, card details, the tier
+/// The collection screen, rarity upgrades, experience drops, card details, the tier
 /// selector and the helpers.
 /// </summary>
 public class CollectionTests : SceneTest

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J1 to J4: remote config and split tests.
+/// The remote config and split tests.
 /// </summary>
 public class ConfigTests : SceneTest
 {

@@ -5,7 +5,7 @@ using UnityStandIn;
 using Xunit;
 
 /// <summary>
-/// J5, J6, J7 and J14: the welcome-back helpers, the clouds and the pick-a-box minigame.
+/// The welcome-back helpers, the clouds and the pick-a-box minigame.
 /// </summary>
 public class SceneryTests : SceneTest
 {
